@@ -1,0 +1,234 @@
+// Stand-in for the Silverlight plug-in: the application model, the XAML loader and the host.
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Controls;
+using System.Windows.Threading;
+using System.Xml.Linq;
+
+namespace System.Windows;
+
+public class StartupEventArgs : EventArgs
+{
+}
+
+public class RoutedEventArgs : EventArgs
+{
+}
+
+public class ApplicationUnhandledExceptionEventArgs : EventArgs
+{
+    public Exception ExceptionObject { get; internal set; }
+
+    public bool Handled { get; set; }
+}
+
+public class UIElement
+{
+}
+
+public class FrameworkElement : UIElement
+{
+    internal readonly Dictionary<string, object> Names = new Dictionary<string, object>();
+
+    public object FindName(string name)
+    {
+        return this.Names.GetValueOrDefault(name);
+    }
+}
+
+public class Deployment
+{
+    public static Deployment Current { get; } = new Deployment();
+
+    public Dispatcher Dispatcher { get; } = new Dispatcher();
+}
+
+public class Application
+{
+    public Application()
+    {
+        Current = this;
+    }
+
+    public event EventHandler<StartupEventArgs> Startup;
+
+    public event EventHandler Exit;
+
+    public event EventHandler<ApplicationUnhandledExceptionEventArgs> UnhandledException;
+
+    public static Application Current { get; private set; }
+
+    public SilverlightHost Host { get; internal set; }
+
+    public UIElement RootVisual { get; set; }
+
+    public static void LoadComponent(object component, Uri resourceLocator)
+    {
+        // "/Assembly;component/File.xaml": a resource of that assembly.
+        string[] parts = resourceLocator.OriginalString.TrimStart('/').Split(";component/");
+        using (Stream stream = Assembly.Load(parts[0]).GetManifestResourceStream(parts[1]))
+        {
+            Build(component, XElement.Load(stream), component as FrameworkElement);
+        }
+    }
+
+    private static void Build(object element, XElement xaml, FrameworkElement component)
+    {
+        foreach (XAttribute attribute in xaml.Attributes().Where(a => a.Name.LocalName == "Name" || a.Name.Namespace == XNamespace.None && !a.IsNamespaceDeclaration))
+        {
+            string name = attribute.Name.LocalName;
+            EventInfo handler = element.GetType().GetEvent(name);
+            PropertyInfo property = element.GetType().GetProperty(name);
+            if (name == "Name")
+            {
+                component.Names[attribute.Value] = element;
+            }
+            else if (handler != null)
+            {
+                handler.AddEventHandler(element, Delegate.CreateDelegate(handler.EventHandlerType, component, attribute.Value));
+            }
+            else
+            {
+                // The XAML here sets only text and content.
+                property.SetValue(element, attribute.Value);
+            }
+        }
+        // Property elements (the empty Application.Resources) are skipped.
+        foreach (XElement child in xaml.Elements().Where(e => !e.Name.LocalName.Contains('.')))
+        {
+            var control = (UIElement)Activator.CreateInstance(typeof(Panel).Assembly.GetType("System.Windows.Controls." + child.Name.LocalName));
+            Build(control, child, component);
+            if (element is Panel panel)
+            {
+                panel.Children.Add(control);
+            }
+            else
+            {
+                ((UserControl)element).Content = control;
+            }
+        }
+    }
+
+    internal void OnStartup()
+    {
+        this.Startup?.Invoke(this, new StartupEventArgs());
+    }
+
+    internal void OnExit()
+    {
+        this.Exit?.Invoke(this, EventArgs.Empty);
+    }
+
+    internal bool OnUnhandledException(Exception exception)
+    {
+        var e = new ApplicationUnhandledExceptionEventArgs { ExceptionObject = exception };
+        this.UnhandledException?.Invoke(this, e);
+        return e.Handled;
+    }
+}
+
+// Runs the application on a UI thread, takes typed lines for mouse and keyboard, and prints the page.
+public class SilverlightHost : SynchronizationContext
+{
+    public Uri Source { get; private set; }
+
+    public static void Run<T>(Uri source) where T : Application, new()
+    {
+        var host = new SilverlightHost { Source = source };
+        Dispatcher dispatcher = Deployment.Current.Dispatcher;
+        SetSynchronizationContext(host);
+        var application = new T { Host = host };
+        bool running = true;
+        dispatcher.BeginInvoke(application.OnStartup);
+        new Thread(() =>
+        {
+            for (string line; (line = Console.ReadLine()) != null;)
+            {
+                string typed = line;
+                dispatcher.BeginInvoke(() => Type((FrameworkElement)application.RootVisual, typed));
+            }
+            dispatcher.BeginInvoke(() =>
+            {
+                application.OnExit();
+                running = false;
+            });
+        }) { IsBackground = true }.Start();
+        while (running)
+        {
+            try
+            {
+                dispatcher.Queue.Take()();
+            }
+            catch (Exception exception)
+            {
+                if (!application.OnUnhandledException(exception))
+                {
+                    throw;
+                }
+            }
+            if (dispatcher.Queue.Count == 0)
+            {
+                Print((FrameworkElement)application.RootVisual);
+            }
+        }
+    }
+
+    public override void Post(SendOrPostCallback callback, object state)
+    {
+        Deployment.Current.Dispatcher.BeginInvoke(() => callback(state));
+    }
+
+    // "NAME" clicks a Button; "NAME TEXT" types into a TextBox or picks the ComboBox item shown as TEXT.
+    private static void Type(FrameworkElement root, string line)
+    {
+        string[] words = line.Split(' ', 2);
+        object element = root.FindName(words[0]);
+        string text = words.Length > 1 ? words[1] : null;
+        if (element is Button button && text == null)
+        {
+            button.OnClick();
+        }
+        else if (element is TextBox box && text != null)
+        {
+            box.Text = text;
+        }
+        else if (element is ComboBox combo && combo.Find(text) != null)
+        {
+            combo.SelectedItem = combo.Find(text);
+        }
+        else
+        {
+            Console.WriteLine("Cannot apply: " + line);
+        }
+    }
+
+    // An empty line ends the page.
+    private static void Print(FrameworkElement root)
+    {
+        var page = new StringBuilder();
+        foreach (KeyValuePair<string, object> named in root.Names)
+        {
+            if (named.Value is ComboBox combo)
+            {
+                page.AppendLine(named.Key + ":");
+                foreach (object item in combo.ItemsSource)
+                {
+                    page.AppendLine((item == combo.SelectedItem ? "  > " : "    ") + combo.Show(item));
+                }
+            }
+            else if (named.Value is TextBox box)
+            {
+                page.AppendLine(named.Key + ": " + box.Text);
+            }
+            else if (named.Value is TextBlock block)
+            {
+                page.AppendLine(named.Key + ": " + block.Text);
+            }
+        }
+        Console.WriteLine(page);
+    }
+}

@@ -1,0 +1,103 @@
+// Stand-in for Silverlight's controls: each holds what it shows; nothing is drawn.
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Linq;
+
+namespace System.Windows.Controls;
+
+public class SelectionChangedEventArgs : RoutedEventArgs
+{
+    public IList AddedItems { get; internal set; }
+}
+
+public class UserControl : FrameworkElement
+{
+    public UIElement Content { get; set; }
+}
+
+public class Panel : FrameworkElement
+{
+    public List<UIElement> Children { get; } = new List<UIElement>();
+}
+
+public class StackPanel : Panel
+{
+}
+
+public class TextBlock : FrameworkElement
+{
+    public string Text { get; set; } = "";
+}
+
+public class TextBox : FrameworkElement
+{
+    public string Text { get; set; } = "";
+}
+
+public class Button : FrameworkElement
+{
+    public object Content { get; set; }
+
+    public event EventHandler<RoutedEventArgs> Click;
+
+    internal void OnClick()
+    {
+        this.Click?.Invoke(this, new RoutedEventArgs());
+    }
+}
+
+public class ComboBox : FrameworkElement
+{
+    private IEnumerable itemsSource;
+    private object selectedItem;
+
+    public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
+
+    public string DisplayMemberPath { get; set; }
+
+    public IEnumerable ItemsSource
+    {
+        get
+        {
+            return this.itemsSource;
+        }
+        set
+        {
+            this.itemsSource = value;
+            if (value is INotifyCollectionChanged source)
+            {
+                source.CollectionChanged += (sender, e) =>
+                {
+                    if (e.OldItems != null && e.OldItems.Contains(this.selectedItem))
+                    {
+                        this.SelectedItem = null;
+                    }
+                };
+            }
+        }
+    }
+
+    public object SelectedItem
+    {
+        get
+        {
+            return this.selectedItem;
+        }
+        set
+        {
+            this.selectedItem = value;
+            this.SelectionChanged?.Invoke(this, new SelectionChangedEventArgs { AddedItems = value == null ? new object[0] : new[] { value } });
+        }
+    }
+
+    internal string Show(object item)
+    {
+        return Convert.ToString(item.GetType().GetProperty(this.DisplayMemberPath).GetValue(item));
+    }
+
+    internal object Find(string shown)
+    {
+        return this.ItemsSource.Cast<object>().FirstOrDefault(item => this.Show(item) == shown);
+    }
+}
