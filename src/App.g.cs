@@ -1,10 +1,9 @@
-namespace Editing
+namespace Editing;
+
+public partial class App : System.Windows.Application
 {
-    public partial class App : System.Windows.Application
+    public void InitializeComponent()
     {
-        public void InitializeComponent()
-        {
-            System.Windows.Application.LoadComponent(this, new System.Uri("/Editing;component/App.xaml", System.UriKind.Relative));
-        }
+        System.Windows.Application.LoadComponent(this, new System.Uri("/Editing;component/App.xaml", System.UriKind.Relative));
     }
 }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Xml;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
@@ -31,10 +32,8 @@ public static class DomainServiceEndpoints
             }
             else
             {
-                var body = new MemoryStream();
-                await http.Request.Body.CopyToAsync(body);
-                body.Position = 0;
-                result = new DataContractSerializer(method.GetParameters()[0].ParameterType).ReadObject(body);
+                string body = await new StreamReader(http.Request.Body).ReadToEndAsync();
+                result = new DataContractSerializer(method.GetParameters()[0].ParameterType).ReadObject(XmlReader.Create(new StringReader(body)));
                 method.Invoke(service, new[] { result });
             }
             // A failure above answers 500.

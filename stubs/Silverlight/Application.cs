@@ -196,9 +196,9 @@ public class SilverlightHost : SynchronizationContext
         {
             box.Text = text;
         }
-        else if (element is ComboBox combo && combo.Find(text) != null)
+        else if (element is ComboBox combo && combo.ItemsSource.Cast<object>().FirstOrDefault(i => combo.Show(i) == text) is object item)
         {
-            combo.SelectedItem = combo.Find(text);
+            combo.SelectedItem = item;
         }
         else
         {
@@ -220,13 +220,9 @@ public class SilverlightHost : SynchronizationContext
                     page.AppendLine((item == combo.SelectedItem ? "  > " : "    ") + combo.Show(item));
                 }
             }
-            else if (named.Value is TextBox box)
+            else if (named.Value is TextBox || named.Value is TextBlock)
             {
-                page.AppendLine(named.Key + ": " + box.Text);
-            }
-            else if (named.Value is TextBlock block)
-            {
-                page.AppendLine(named.Key + ": " + block.Text);
+                page.AppendLine(named.Key + ": " + ((dynamic)named.Value).Text);
             }
         }
         Console.WriteLine(page);

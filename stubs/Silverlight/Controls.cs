@@ -2,7 +2,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.Linq;
 
 namespace System.Windows.Controls;
 
@@ -94,10 +93,5 @@ public class ComboBox : FrameworkElement
     internal string Show(object item)
     {
         return Convert.ToString(item.GetType().GetProperty(this.DisplayMemberPath).GetValue(item));
-    }
-
-    internal object Find(string shown)
-    {
-        return this.ItemsSource.Cast<object>().FirstOrDefault(item => this.Show(item) == shown);
     }
 }

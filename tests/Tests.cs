@@ -1,0 +1,230 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Ria.Data;
+using Editing.Web;
+using Xunit;
+
+namespace Editing.Tests;
+
+// The page's jobs: the example (App in the stand-in host) against the web program on a database of their own.
+public class JobTests : IDisposable
+{
+    private readonly string database = Path.GetTempFileName();
+    private readonly Started site;
+    private readonly string address;
+    private readonly Uri service;
+
+    public JobTests()
+    {
+        this.site = new Started("Editing.Web", "--urls http://127.0.0.1:0 \"--ConnectionStrings:Northwind=Data Source=" + this.database + "\"");
+        this.address = Regex.Match(this.site.WaitFor("Now listening on: "), @"http://\S+").Value + "/";
+        this.service = new Uri(this.address + "DataService.axd/Editing-Web-CategoryService/");
+        var seed = new CategoryContext(this.service);
+        foreach (string name in new[] { "Beverages", "Condiments", "Confections" })
+        {
+            seed.Categories.Add(new Category { CategoryName = name, Description = name.ToLower() });
+        }
+        seed.SubmitChanges();
+        this.WaitForStored("1 Beverages beverages 2 Condiments condiments 3 Confections confections");
+    }
+
+    [Fact]
+    public void StartShowsTheCategories()
+    {
+        this.StartApp().Dispose();
+    }
+
+    [Fact]
+    public void PickingShowsTheFields()
+    {
+        using Started app = this.StartApp();
+        app.Type("cmbCategories Condiments", "  > Condiments\n    Confections\ntxtCategoryID: 2\ntxtCategoryName: Condiments\ntxtCategoryDescription: condiments");
+    }
+
+    [Fact]
+    public void UpdateStoresNameAndDescription()
+    {
+        using Started app = this.StartApp();
+        app.Type("cmbCategories Condiments\ntxtCategoryName Relishes\ntxtCategoryDescription Pickles\nbtnUpdate");
+        this.WaitForStored("1 Beverages beverages 2 Relishes Pickles 3 Confections confections");
+    }
+
+    [Fact]
+    public void DeleteRemovesTheSelectedCategory()
+    {
+        using Started app = this.StartApp();
+        app.Type("cmbCategories Beverages\nbtnDelete", "cmbCategories:\n    Condiments\n    Confections\ntxtCategoryID: \ntxtCategoryName: \ntxtCategoryDescription: \n");
+        this.WaitForStored("2 Condiments condiments 3 Confections confections");
+    }
+
+    [Fact]
+    public void InsertStoresACategoryWithTheDatabasesID()
+    {
+        using Started app = this.StartApp();
+        app.Type("txtCategoryName Seafood\ntxtCategoryDescription Fish\nbtnInsert");
+        this.WaitForStored("1 Beverages beverages 2 Condiments condiments 3 Confections confections 4 Seafood Fish");
+        // The ID comes with the answer: pick the new item until it shows.
+        Started.Until(() => app.Type("cmbCategories Seafood", "  > Seafood\ntxtCategoryID: ").Contains("txtCategoryID: 4\n"));
+    }
+
+    [Fact]
+    public void AComposedLoadBringsTheMatchesInOrder()
+    {
+        var context = new CategoryContext(this.service);
+        context.LoadCategories(CategoryContext.CategoriesQuery.Where(c => c.CategoryName.StartsWith("Con")).OrderByDescending(c => c.CategoryID), null);
+        Started.Until(() => context.Categories.Count() == 2);
+        Assert.Equal(new[] { "Confections", "Condiments" }, context.Categories.Select(c => c.CategoryName));
+    }
+
+    [Fact]
+    public void AFailedLoadIsReportedAndTheAppRunsOn()
+    {
+        using var app = new Started("Example", "http://127.0.0.1:1/");
+        app.WaitFor("stderr: throw new Error(\"Unhandled Error in Silverlight Application ");
+        app.Type("txtCategoryName Seafood", "txtCategoryName: Seafood");
+    }
+
+    public void Dispose()
+    {
+        this.site.Dispose();
+        File.Delete(this.database);
+    }
+
+    private Started StartApp()
+    {
+        var app = new Started("Example", this.address);
+        app.WaitFor("cmbCategories:\n    Beverages\n    Condiments\n    Confections\n");
+        return app;
+    }
+
+    // What a fresh GetCategories brings, the XML's tags left out.
+    private void WaitForStored(string categories)
+    {
+        Started.Until(() => categories == Regex.Replace(new HttpClient().GetStringAsync(this.service + "GetCategories").Result, "(<[^>]*>)+", " ").Trim());
+    }
+}
+
+// The client's rules, through a service of the test's own: it answers with what is stored and keeps what is sent.
+public class RuleTests : DomainClient
+{
+    private readonly List<string> sent = new List<string>();
+    private Category[] stored = { new Category { CategoryID = 1, CategoryName = "Beverages" } };
+
+    [Fact]
+    public void AReloadKeepsALocalEditAndARemovedNewCategoryIsNotSent()
+    {
+        var context = new CategoryContext(this);
+        context.LoadCategories();
+        Started.Until(() => context.Categories.Count() == 1);
+        context.Categories.Single().CategoryName = "Drinks";
+        var category = new Category();
+        context.Categories.Add(category);
+        context.Categories.Remove(category);
+        context.SubmitChanges();
+        this.stored = new[] { new Category { CategoryID = 1, CategoryName = "Beverages" }, new Category { CategoryID = 2, CategoryName = "Condiments" } };
+        context.LoadCategories();
+        Started.Until(() => context.Categories.Count() == 2);
+        Assert.Equal(new[] { "Drinks", "Condiments" }, context.Categories.Select(c => c.CategoryName));
+        Assert.Equal(new[] { "UpdateCategory" }, this.sent);
+    }
+
+    [Fact]
+    public void AListRefusesWhatItsOperationsLeaveOut()
+    {
+        EntityList<Category> list = new AddOnly().GetEntityList<Category>();
+        var category = new Category();
+        list.Add(category);
+        Assert.Throws<InvalidOperationException>(() => category.CategoryName = "Drinks");
+        Assert.Throws<InvalidOperationException>(() => list.Remove(category));
+    }
+
+    public override Task<IEnumerable<Entity>> Query(string queryName, IEnumerable<Type> entityTypes)
+    {
+        return Task.FromResult<IEnumerable<Entity>>(this.stored);
+    }
+
+    public override Task<Entity> Submit(string operation, Entity entity)
+    {
+        this.sent.Add(operation);
+        return Task.FromResult(entity);
+    }
+
+    private sealed class AddOnly : EntityContainer
+    {
+        public AddOnly()
+        {
+            this.CreateEntityList<Category>(EntityListOperations.Add);
+        }
+    }
+}
+
+// A program of this repository as a process, gathering what it prints.
+internal sealed class Started : IDisposable
+{
+    private readonly StringBuilder output = new StringBuilder();
+    private readonly Process process;
+
+    public Started(string program, string arguments)
+    {
+        this.process = Process.Start(new ProcessStartInfo("dotnet", program + ".dll " + arguments) { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true });
+        this.process.OutputDataReceived += (sender, e) => this.Add(e.Data + "\n");
+        this.process.ErrorDataReceived += (sender, e) => this.Add("stderr: " + e.Data + "\n");
+        this.process.BeginOutputReadLine();
+        this.process.BeginErrorReadLine();
+    }
+
+    // A list read while another thread fills it may throw: it is read again.
+    public static void Until(Func<bool> condition)
+    {
+        Assert.True(SpinWait.SpinUntil(() =>
+        {
+            try
+            {
+                return condition();
+            }
+            catch (InvalidOperationException)
+            {
+                return false;
+            }
+        }, 60000));
+    }
+
+    // Types the lines, then waits until what is printed after them holds the texts.
+    public string Type(string lines, params string[] texts)
+    {
+        lock (this.output)
+        {
+            this.output.Clear();
+        }
+        this.process.StandardInput.WriteLine(lines);
+        return this.WaitFor(texts);
+    }
+
+    public string WaitFor(params string[] texts)
+    {
+        string seen = "";
+        Until(() => texts.All((seen = this.Add("")).Contains));
+        return seen;
+    }
+
+    public void Dispose()
+    {
+        this.process.Kill();
+    }
+
+    private string Add(string text)
+    {
+        lock (this.output)
+        {
+            return this.output.Append(text).ToString();
+        }
+    }
+}
