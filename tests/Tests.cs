@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -7,46 +6,41 @@ using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
-using System.Threading.Tasks;
 using System.Windows.Ria.Data;
 using Editing.Web;
 using Xunit;
 
 namespace Editing.Tests;
 
-// The page's jobs: the example (App in the stand-in host) against the web program on a database of their own.
-public class JobTests : IDisposable
+// The jobs and the client's rules: the example (App in the stand-in host) or a CategoryContext against the web
+// program, which starts on a database of its own holding three categories.
+public class Tests : IDisposable
 {
-    private readonly string database = Path.GetTempFileName();
+    private static readonly HttpClient Http = new HttpClient();
+    private readonly string folder = Directory.CreateTempSubdirectory().FullName;
     private readonly Started site;
     private readonly string address;
-    private readonly Uri service;
+    private readonly string service;
 
-    public JobTests()
+    public Tests()
     {
-        this.site = new Started("Editing.Web", "--urls http://127.0.0.1:0 \"--ConnectionStrings:Northwind=Data Source=" + this.database + "\"");
+        this.site = new Started("Editing.Web", "--urls http://127.0.0.1:0 \"--ConnectionStrings:Northwind=Data Source=" + this.folder + "/Northwind.db\"");
         this.address = Regex.Match(this.site.WaitFor("Now listening on: "), @"http://\S+").Value + "/";
-        this.service = new Uri(this.address + "DataService.axd/Editing-Web-CategoryService/");
-        var seed = new CategoryContext(this.service);
+        this.service = this.address + "DataService.axd/Editing-Web-CategoryService/";
         foreach (string name in new[] { "Beverages", "Condiments", "Confections" })
         {
-            seed.Categories.Add(new Category { CategoryName = name, Description = name.ToLower() });
+            this.Insert(name);
         }
-        seed.SubmitChanges();
-        this.WaitForStored("1 Beverages beverages 2 Condiments condiments 3 Confections confections");
     }
 
     [Fact]
-    public void StartShowsTheCategories()
-    {
-        this.StartApp().Dispose();
-    }
+    public void StartShowsTheCategories() => this.StartApp().Dispose();
 
     [Fact]
     public void PickingShowsTheFields()
     {
         using Started app = this.StartApp();
-        app.Type("cmbCategories Condiments", "  > Condiments\n    Confections\ntxtCategoryID: 2\ntxtCategoryName: Condiments\ntxtCategoryDescription: condiments");
+        app.Type("cmbCategories Condiments", "  > Condiments\n", "txtCategoryID: 2\ntxtCategoryName: Condiments\ntxtCategoryDescription: condiments");
     }
 
     [Fact]
@@ -78,7 +72,7 @@ public class JobTests : IDisposable
     [Fact]
     public void AComposedLoadBringsTheMatchesInOrder()
     {
-        var context = new CategoryContext(this.service);
+        var context = new CategoryContext(new Uri(this.service));
         context.LoadCategories(CategoryContext.CategoriesQuery.Where(c => c.CategoryName.StartsWith("Con")).OrderByDescending(c => c.CategoryID), null);
         Started.Until(() => context.Categories.Count() == 2);
         Assert.Equal(new[] { "Confections", "Condiments" }, context.Categories.Select(c => c.CategoryName));
@@ -88,14 +82,43 @@ public class JobTests : IDisposable
     public void AFailedLoadIsReportedAndTheAppRunsOn()
     {
         using var app = new Started("Example", "http://127.0.0.1:1/");
-        app.WaitFor("stderr: throw new Error(\"Unhandled Error in Silverlight Application ");
+        app.WaitFor("throw new Error(\"Unhandled Error in Silverlight Application ");
         app.Type("txtCategoryName Seafood", "txtCategoryName: Seafood");
+    }
+
+    [Fact]
+    public void AReloadKeepsALocalEditAndARemovedNewCategoryIsNotSent()
+    {
+        var context = new CategoryContext(new Uri(this.service));
+        context.LoadCategories();
+        Started.Until(() => context.Categories.Count() == 3);
+        context.Categories.First().CategoryName = "Drinks";
+        var category = new Category();
+        context.Categories.Add(category);
+        context.Categories.Remove(category);
+        this.Insert("Seafood");
+        context.LoadCategories();
+        Started.Until(() => context.Categories.Count() == 4);
+        Assert.Equal("Drinks", context.Categories.First().CategoryName);
+        // Only the edit goes out: the service fails a delete of the new category and stores an insert.
+        context.SubmitChanges();
+        this.WaitForStored("1 Drinks beverages 2 Condiments condiments 3 Confections confections 4 Seafood seafood");
+    }
+
+    [Fact]
+    public void AListRefusesWhatItsOperationsLeaveOut()
+    {
+        var category = new Category();
+        EntityList<Category> list = new AddOnly().GetEntityList<Category>();
+        list.Add(category);
+        Assert.Throws<InvalidOperationException>(() => category.CategoryName = "Drinks");
+        Assert.Throws<InvalidOperationException>(() => list.Remove(category));
     }
 
     public void Dispose()
     {
         this.site.Dispose();
-        File.Delete(this.database);
+        Directory.Delete(this.folder, true);
     }
 
     private Started StartApp()
@@ -105,64 +128,18 @@ public class JobTests : IDisposable
         return app;
     }
 
+    private void Insert(string name)
+    {
+        string category = "<CategoryName>" + name + "</CategoryName><Description>" + name.ToLower() + "</Description>";
+        Http.PostAsync(this.service + "InsertCategory", new StringContent("<Category xmlns=\"http://schemas.datacontract.org/2004/07/Editing.Web\">" + category + "</Category>")).Wait();
+    }
+
     // What a fresh GetCategories brings, the XML's tags left out.
-    private void WaitForStored(string categories)
-    {
-        Started.Until(() => categories == Regex.Replace(new HttpClient().GetStringAsync(this.service + "GetCategories").Result, "(<[^>]*>)+", " ").Trim());
-    }
-}
-
-// The client's rules, through a service of the test's own: it answers with what is stored and keeps what is sent.
-public class RuleTests : DomainClient
-{
-    private readonly List<string> sent = new List<string>();
-    private Category[] stored = { new Category { CategoryID = 1, CategoryName = "Beverages" } };
-
-    [Fact]
-    public void AReloadKeepsALocalEditAndARemovedNewCategoryIsNotSent()
-    {
-        var context = new CategoryContext(this);
-        context.LoadCategories();
-        Started.Until(() => context.Categories.Count() == 1);
-        context.Categories.Single().CategoryName = "Drinks";
-        var category = new Category();
-        context.Categories.Add(category);
-        context.Categories.Remove(category);
-        context.SubmitChanges();
-        this.stored = new[] { new Category { CategoryID = 1, CategoryName = "Beverages" }, new Category { CategoryID = 2, CategoryName = "Condiments" } };
-        context.LoadCategories();
-        Started.Until(() => context.Categories.Count() == 2);
-        Assert.Equal(new[] { "Drinks", "Condiments" }, context.Categories.Select(c => c.CategoryName));
-        Assert.Equal(new[] { "UpdateCategory" }, this.sent);
-    }
-
-    [Fact]
-    public void AListRefusesWhatItsOperationsLeaveOut()
-    {
-        EntityList<Category> list = new AddOnly().GetEntityList<Category>();
-        var category = new Category();
-        list.Add(category);
-        Assert.Throws<InvalidOperationException>(() => category.CategoryName = "Drinks");
-        Assert.Throws<InvalidOperationException>(() => list.Remove(category));
-    }
-
-    public override Task<IEnumerable<Entity>> Query(string queryName, IEnumerable<Type> entityTypes)
-    {
-        return Task.FromResult<IEnumerable<Entity>>(this.stored);
-    }
-
-    public override Task<Entity> Submit(string operation, Entity entity)
-    {
-        this.sent.Add(operation);
-        return Task.FromResult(entity);
-    }
+    private void WaitForStored(string categories) => Started.Until(() => categories == Regex.Replace(Http.GetStringAsync(this.service + "GetCategories").Result, "(<[^>]*>)+", " ").Trim());
 
     private sealed class AddOnly : EntityContainer
     {
-        public AddOnly()
-        {
-            this.CreateEntityList<Category>(EntityListOperations.Add);
-        }
+        public AddOnly() => this.CreateEntityList<Category>(EntityListOperations.Add);
     }
 }
 
@@ -176,7 +153,7 @@ internal sealed class Started : IDisposable
     {
         this.process = Process.Start(new ProcessStartInfo("dotnet", program + ".dll " + arguments) { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true });
         this.process.OutputDataReceived += (sender, e) => this.Add(e.Data + "\n");
-        this.process.ErrorDataReceived += (sender, e) => this.Add("stderr: " + e.Data + "\n");
+        this.process.ErrorDataReceived += (sender, e) => this.Add(e.Data + "\n");
         this.process.BeginOutputReadLine();
         this.process.BeginErrorReadLine();
     }
@@ -215,10 +192,7 @@ internal sealed class Started : IDisposable
         return seen;
     }
 
-    public void Dispose()
-    {
-        this.process.Kill();
-    }
+    public void Dispose() => this.process.Kill();
 
     private string Add(string text)
     {

@@ -7,15 +7,9 @@ public class CategoryService : DomainService
 {
     private readonly NorthwindContext context;
 
-    public CategoryService(NorthwindContext context)
-    {
-        this.context = context;
-    }
+    public CategoryService(NorthwindContext context) => this.context = context;
 
-    public IQueryable<Category> GetCategories()
-    {
-        return this.context.Categories;
-    }
+    public IQueryable<Category> GetCategories() => this.context.Categories;
 
     public void InsertCategory(Category category)
     {

@@ -2,7 +2,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.IO;
 using System.Linq;
@@ -36,15 +35,13 @@ public sealed class LoadMethodAttribute : Attribute
 }
 
 [DataContract]
-public abstract class Entity : INotifyPropertyChanged
+public abstract class Entity
 {
     // Those of the entity's list, if any.
     internal EntityListOperations? Operations;
 
     // "Insert", "Update", "Delete" or nothing: what the next submit sends.
     internal string Pending;
-
-    public event PropertyChangedEventHandler PropertyChanged;
 
     public abstract object GetIdentity();
 
@@ -70,9 +67,9 @@ public abstract class Entity : INotifyPropertyChanged
         }
     }
 
+    // Nothing in the stand-in host binds to an entity's properties.
     protected void RaiseDataMemberChanged(string propertyName)
     {
-        this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
     }
 }
 
@@ -129,10 +126,7 @@ public sealed class EntityList<T> : EntityList, IEnumerable<T> where T : Entity
         this.Change(NotifyCollectionChangedAction.Remove, entity);
     }
 
-    public IEnumerator<T> GetEnumerator()
-    {
-        return this.Entities.Cast<T>().GetEnumerator();
-    }
+    public IEnumerator<T> GetEnumerator() => this.Entities.Cast<T>().GetEnumerator();
 }
 
 public abstract class EntityContainer
@@ -162,10 +156,7 @@ public sealed class HttpDomainClient : DomainClient
 {
     private readonly HttpClient http = new HttpClient();
 
-    public HttpDomainClient(Uri serviceUri)
-    {
-        this.http.BaseAddress = serviceUri.IsAbsoluteUri ? serviceUri : new Uri(Application.Current.Host.Source, serviceUri);
-    }
+    public HttpDomainClient(Uri serviceUri) => this.http.BaseAddress = serviceUri.IsAbsoluteUri ? serviceUri : new Uri(Application.Current.Host.Source, serviceUri);
 
     public override async Task<IEnumerable<Entity>> Query(string queryName, IEnumerable<Type> entityTypes)
     {
@@ -184,10 +175,7 @@ public sealed class HttpDomainClient : DomainClient
         return (Entity)serializer.ReadObject(await this.Send(new HttpRequestMessage(HttpMethod.Post, operation) { Content = new ByteArrayContent(body.ToArray()) }));
     }
 
-    private async Task<Stream> Send(HttpRequestMessage request)
-    {
-        return await (await this.http.SendAsync(request)).EnsureSuccessStatusCode().Content.ReadAsStreamAsync();
-    }
+    private async Task<Stream> Send(HttpRequestMessage request) => await (await this.http.SendAsync(request)).EnsureSuccessStatusCode().Content.ReadAsStreamAsync();
 }
 
 public abstract class DomainContext
@@ -264,9 +252,6 @@ public abstract class DomainContext
     {
         public IQueryable Source;
 
-        protected override Expression VisitConstant(ConstantExpression node)
-        {
-            return node.Value is IQueryable ? Expression.Constant(this.Source) : node;
-        }
+        protected override Expression VisitConstant(ConstantExpression node) => node.Value is IQueryable ? Expression.Constant(this.Source) : node;
     }
 }

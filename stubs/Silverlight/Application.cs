@@ -1,9 +1,7 @@
 // Stand-in for the Silverlight plug-in: the application model, the XAML loader and the host.
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Threading;
 using System.Windows.Controls;
 using System.Windows.Threading;
@@ -34,10 +32,7 @@ public class FrameworkElement : UIElement
 {
     internal readonly Dictionary<string, object> Names = new Dictionary<string, object>();
 
-    public object FindName(string name)
-    {
-        return this.Names.GetValueOrDefault(name);
-    }
+    public object FindName(string name) => this.Names.GetValueOrDefault(name);
 }
 
 public class Deployment
@@ -49,10 +44,7 @@ public class Deployment
 
 public class Application
 {
-    public Application()
-    {
-        Current = this;
-    }
+    public Application() => Current = this;
 
     public event EventHandler<StartupEventArgs> Startup;
 
@@ -70,20 +62,17 @@ public class Application
     {
         // "/Assembly;component/File.xaml": a resource of that assembly.
         string[] parts = resourceLocator.OriginalString.TrimStart('/').Split(";component/");
-        using (Stream stream = Assembly.Load(parts[0]).GetManifestResourceStream(parts[1]))
-        {
-            Build(component, XElement.Load(stream), component as FrameworkElement);
-        }
+        Build(component, XElement.Load(Assembly.Load(parts[0]).GetManifestResourceStream(parts[1])), component as FrameworkElement);
     }
 
+    // An event attribute hooks the component's method; other attributes set text, unless, like x:Class and
+    // xmlns, they name no property. Property elements (the empty Application.Resources) are skipped.
     private static void Build(object element, XElement xaml, FrameworkElement component)
     {
-        foreach (XAttribute attribute in xaml.Attributes().Where(a => a.Name.LocalName == "Name" || a.Name.Namespace == XNamespace.None && !a.IsNamespaceDeclaration))
+        foreach (XAttribute attribute in xaml.Attributes())
         {
-            string name = attribute.Name.LocalName;
-            EventInfo handler = element.GetType().GetEvent(name);
-            PropertyInfo property = element.GetType().GetProperty(name);
-            if (name == "Name")
+            EventInfo handler = element.GetType().GetEvent(attribute.Name.LocalName);
+            if (attribute.Name.LocalName == "Name")
             {
                 component.Names[attribute.Value] = element;
             }
@@ -93,11 +82,9 @@ public class Application
             }
             else
             {
-                // The XAML here sets only text and content.
-                property.SetValue(element, attribute.Value);
+                element.GetType().GetProperty(attribute.Name.LocalName)?.SetValue(element, attribute.Value);
             }
         }
-        // Property elements (the empty Application.Resources) are skipped.
         foreach (XElement child in xaml.Elements().Where(e => !e.Name.LocalName.Contains('.')))
         {
             var control = (UIElement)Activator.CreateInstance(typeof(Panel).Assembly.GetType("System.Windows.Controls." + child.Name.LocalName));
@@ -113,15 +100,9 @@ public class Application
         }
     }
 
-    internal void OnStartup()
-    {
-        this.Startup?.Invoke(this, new StartupEventArgs());
-    }
+    internal void OnStartup() => this.Startup?.Invoke(this, new StartupEventArgs());
 
-    internal void OnExit()
-    {
-        this.Exit?.Invoke(this, EventArgs.Empty);
-    }
+    internal void OnExit() => this.Exit?.Invoke(this, EventArgs.Empty);
 
     internal bool OnUnhandledException(Exception exception)
     {
@@ -177,10 +158,7 @@ public class SilverlightHost : SynchronizationContext
         }
     }
 
-    public override void Post(SendOrPostCallback callback, object state)
-    {
-        Deployment.Current.Dispatcher.BeginInvoke(() => callback(state));
-    }
+    public override void Post(SendOrPostCallback callback, object state) => Deployment.Current.Dispatcher.BeginInvoke(() => callback(state));
 
     // "NAME" clicks a Button; "NAME TEXT" types into a TextBox or picks the ComboBox item shown as TEXT.
     private static void Type(FrameworkElement root, string line)
@@ -209,22 +187,21 @@ public class SilverlightHost : SynchronizationContext
     // An empty line ends the page.
     private static void Print(FrameworkElement root)
     {
-        var page = new StringBuilder();
-        foreach (KeyValuePair<string, object> named in root.Names)
+        foreach (var named in root.Names)
         {
             if (named.Value is ComboBox combo)
             {
-                page.AppendLine(named.Key + ":");
+                Console.WriteLine(named.Key + ":");
                 foreach (object item in combo.ItemsSource)
                 {
-                    page.AppendLine((item == combo.SelectedItem ? "  > " : "    ") + combo.Show(item));
+                    Console.WriteLine((item == combo.SelectedItem ? "  > " : "    ") + combo.Show(item));
                 }
             }
             else if (named.Value is TextBox || named.Value is TextBlock)
             {
-                page.AppendLine(named.Key + ": " + ((dynamic)named.Value).Text);
+                Console.WriteLine(named.Key + ": " + ((dynamic)named.Value).Text);
             }
         }
-        Console.WriteLine(page);
+        Console.WriteLine();
     }
 }

@@ -11,10 +11,7 @@ namespace System.Windows.Browser
     public class HtmlWindow
     {
         // Standard error stands for the browser's error console.
-        public void Eval(string code)
-        {
-            Console.Error.WriteLine(code);
-        }
+        public void Eval(string code) => Console.Error.WriteLine(code);
     }
 }
 
@@ -24,9 +21,6 @@ namespace System.Windows.Threading
     {
         internal readonly BlockingCollection<Action> Queue = new BlockingCollection<Action>();
 
-        public void BeginInvoke(Action action)
-        {
-            this.Queue.Add(action);
-        }
+        public void BeginInvoke(Action action) => this.Queue.Add(action);
     }
 }

@@ -40,10 +40,7 @@ public class Button : FrameworkElement
 
     public event EventHandler<RoutedEventArgs> Click;
 
-    internal void OnClick()
-    {
-        this.Click?.Invoke(this, new RoutedEventArgs());
-    }
+    internal void OnClick() => this.Click?.Invoke(this, new RoutedEventArgs());
 }
 
 public class ComboBox : FrameworkElement
@@ -57,10 +54,7 @@ public class ComboBox : FrameworkElement
 
     public IEnumerable ItemsSource
     {
-        get
-        {
-            return this.itemsSource;
-        }
+        get => this.itemsSource;
         set
         {
             this.itemsSource = value;
@@ -79,10 +73,7 @@ public class ComboBox : FrameworkElement
 
     public object SelectedItem
     {
-        get
-        {
-            return this.selectedItem;
-        }
+        get => this.selectedItem;
         set
         {
             this.selectedItem = value;
@@ -90,8 +81,5 @@ public class ComboBox : FrameworkElement
         }
     }
 
-    internal string Show(object item)
-    {
-        return Convert.ToString(item.GetType().GetProperty(this.DisplayMemberPath).GetValue(item));
-    }
+    internal string Show(object item) => Convert.ToString(item.GetType().GetProperty(this.DisplayMemberPath).GetValue(item));
 }
