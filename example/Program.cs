@@ -1,5 +1,5 @@
 using System;
 using System.Windows;
 
-// Starts the app in the stand-in Silverlight host, as the plug-in would on the page of the site given.
+// Starts the app in the stand-in Silverlight host on the page of the site given.
 SilverlightHost.Run<Editing.App>(new Uri(args[0]));

@@ -13,7 +13,7 @@ using Xunit;
 namespace Editing.Tests;
 
 // The jobs and the client's rules: the example (App in the stand-in host) or a CategoryContext against the web
-// program, which starts on a database of its own holding three categories.
+// program on a database of three categories.
 public class Tests : IDisposable
 {
     private static readonly HttpClient Http = new HttpClient();

@@ -13,7 +13,6 @@ public class CategoryService : DomainService
 
     public void InsertCategory(Category category)
     {
-        // SaveChanges sets the CategoryID that the database gives.
         this.context.Categories.Add(category);
         this.context.SaveChanges();
     }

@@ -8,7 +8,6 @@ using Microsoft.Extensions.DependencyInjection;
 WebApplicationBuilder builder = WebApplication.CreateBuilder(args);
 builder.Services.AddDbContext<NorthwindContext>(options => options.UseSqlite(builder.Configuration.GetConnectionString("Northwind")));
 WebApplication app = builder.Build();
-// The database and its Categories table are made when missing.
 app.Services.CreateScope().ServiceProvider.GetRequiredService<NorthwindContext>().Database.EnsureCreated();
 app.MapDomainService<CategoryService>();
 app.Run();

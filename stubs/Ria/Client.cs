@@ -37,21 +37,12 @@ public sealed class LoadMethodAttribute : Attribute
 [DataContract]
 public abstract class Entity
 {
-    // Those of the entity's list, if any.
-    internal EntityListOperations? Operations;
+    internal EntityList List;
 
     // "Insert", "Update", "Delete" or nothing: what the next submit sends.
     internal string Pending;
 
     public abstract object GetIdentity();
-
-    internal static void Require(EntityListOperations? allowed, EntityListOperations operation)
-    {
-        if ((allowed & operation) == 0)
-        {
-            throw new InvalidOperationException("The entity list does not allow " + operation + ".");
-        }
-    }
 
     protected void ValidateProperty(string propertyName, object value)
     {
@@ -60,14 +51,14 @@ public abstract class Entity
 
     protected void RaiseDataMemberChanging(string propertyName)
     {
-        Require(this.Operations, EntityListOperations.Edit);
-        if (this.Operations != null && this.Pending == null)
+        if (this.List != null)
         {
-            this.Pending = "Update";
+            this.List.Require(EntityListOperations.Edit);
+            this.Pending = this.Pending ?? "Update";
         }
     }
 
-    // Nothing in the stand-in host binds to an entity's properties.
+    // Nothing here binds to an entity's properties.
     protected void RaiseDataMemberChanged(string propertyName)
     {
     }
@@ -91,9 +82,17 @@ public abstract class EntityList : IEnumerable, INotifyCollectionChanged
         }
     }
 
+    internal void Require(EntityListOperations operation)
+    {
+        if ((this.Operations & operation) == 0)
+        {
+            throw new InvalidOperationException("The entity list does not allow " + operation + ".");
+        }
+    }
+
     internal void Change(NotifyCollectionChangedAction action, Entity entity)
     {
-        entity.Operations = this.Operations;
+        entity.List = this;
         if (action == NotifyCollectionChangedAction.Add)
         {
             this.Entities.Add(entity);
@@ -112,14 +111,14 @@ public sealed class EntityList<T> : EntityList, IEnumerable<T> where T : Entity
 {
     public void Add(T entity)
     {
-        Entity.Require(this.Operations, EntityListOperations.Add);
+        this.Require(EntityListOperations.Add);
         entity.Pending = "Insert";
         this.Change(NotifyCollectionChangedAction.Add, entity);
     }
 
     public void Remove(T entity)
     {
-        Entity.Require(this.Operations, EntityListOperations.Remove);
+        this.Require(EntityListOperations.Remove);
         // A new entity is just dropped.
         entity.Pending = entity.Pending == "Insert" ? null : "Delete";
         this.Deleted.Add(entity);

@@ -36,7 +36,6 @@ public static class DomainServiceEndpoints
                 result = new DataContractSerializer(method.GetParameters()[0].ParameterType).ReadObject(XmlReader.Create(new StringReader(body)));
                 method.Invoke(service, new[] { result });
             }
-            // A failure above answers 500.
             var answer = new MemoryStream();
             new DataContractSerializer(result.GetType()).WriteObject(answer, result);
             return Results.Bytes(answer.ToArray(), "application/xml");
