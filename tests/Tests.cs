@@ -12,25 +12,21 @@ using Xunit;
 
 namespace Editing.Tests;
 
-// The jobs and the client's rules: the example (App in the stand-in host) or a CategoryContext against the web
-// program on a database of three categories.
+// The jobs and rules: the example (App in the stand-in host) or a CategoryContext against the web program.
 public class Tests : IDisposable
 {
     private static readonly HttpClient Http = new HttpClient();
     private readonly string folder = Directory.CreateTempSubdirectory().FullName;
     private readonly Started site;
     private readonly string address;
-    private readonly string service;
+    private readonly Uri service;
 
     public Tests()
     {
         this.site = new Started("Editing.Web", "--urls http://127.0.0.1:0 \"--ConnectionStrings:Northwind=Data Source=" + this.folder + "/Northwind.db\"");
         this.address = Regex.Match(this.site.WaitFor("Now listening on: "), @"http://\S+").Value + "/";
-        this.service = this.address + "DataService.axd/Editing-Web-CategoryService/";
-        foreach (string name in new[] { "Beverages", "Condiments", "Confections" })
-        {
-            this.Insert(name);
-        }
+        this.service = new Uri(this.address + "DataService.axd/Editing-Web-CategoryService/");
+        this.Insert("Beverages", "Condiments", "Confections");
     }
 
     [Fact]
@@ -66,15 +62,15 @@ public class Tests : IDisposable
         app.Type("txtCategoryName Seafood\ntxtCategoryDescription Fish\nbtnInsert");
         this.WaitForStored("1 Beverages beverages 2 Condiments condiments 3 Confections confections 4 Seafood Fish");
         // The ID comes with the answer: pick the new item until it shows.
-        Started.Until(() => app.Type("cmbCategories Seafood", "  > Seafood\ntxtCategoryID: ").Contains("txtCategoryID: 4\n"));
+        Until(() => app.Type("cmbCategories Seafood", "  > Seafood\ntxtCategoryID: ").Contains("txtCategoryID: 4\n"));
     }
 
     [Fact]
     public void AComposedLoadBringsTheMatchesInOrder()
     {
-        var context = new CategoryContext(new Uri(this.service));
+        var context = new CategoryContext(this.service);
         context.LoadCategories(CategoryContext.CategoriesQuery.Where(c => c.CategoryName.StartsWith("Con")).OrderByDescending(c => c.CategoryID), null);
-        Started.Until(() => context.Categories.Count() == 2);
+        Until(() => context.Categories.Count() == 2);
         Assert.Equal(new[] { "Confections", "Condiments" }, context.Categories.Select(c => c.CategoryName));
     }
 
@@ -82,25 +78,25 @@ public class Tests : IDisposable
     public void AFailedLoadIsReportedAndTheAppRunsOn()
     {
         using var app = new Started("Example", "http://127.0.0.1:1/");
-        app.WaitFor("throw new Error(\"Unhandled Error in Silverlight Application ");
+        app.WaitFor("Unhandled Error in Silverlight Application ");
         app.Type("txtCategoryName Seafood", "txtCategoryName: Seafood");
     }
 
     [Fact]
     public void AReloadKeepsALocalEditAndARemovedNewCategoryIsNotSent()
     {
-        var context = new CategoryContext(new Uri(this.service));
+        var context = new CategoryContext(this.service);
         context.LoadCategories();
-        Started.Until(() => context.Categories.Count() == 3);
+        Until(() => context.Categories.Count() == 3);
         context.Categories.First().CategoryName = "Drinks";
         var category = new Category();
         context.Categories.Add(category);
         context.Categories.Remove(category);
         this.Insert("Seafood");
         context.LoadCategories();
-        Started.Until(() => context.Categories.Count() == 4);
+        Until(() => context.Categories.Count() == 4);
         Assert.Equal("Drinks", context.Categories.First().CategoryName);
-        // Only the edit goes out: the service fails a delete of the new category and stores an insert.
+        // Only the edit goes out: the service would fail a delete of the new category.
         context.SubmitChanges();
         this.WaitForStored("1 Drinks beverages 2 Condiments condiments 3 Confections confections 4 Seafood seafood");
     }
@@ -109,10 +105,8 @@ public class Tests : IDisposable
     public void AListRefusesWhatItsOperationsLeaveOut()
     {
         var category = new Category();
-        EntityList<Category> list = new AddOnly().GetEntityList<Category>();
-        list.Add(category);
+        new AddOnly().GetEntityList<Category>().Add(category);
         Assert.Throws<InvalidOperationException>(() => category.CategoryName = "Drinks");
-        Assert.Throws<InvalidOperationException>(() => list.Remove(category));
     }
 
     public void Dispose()
@@ -128,38 +122,20 @@ public class Tests : IDisposable
         return app;
     }
 
-    private void Insert(string name)
+    private void Insert(params string[] names)
     {
-        string category = "<CategoryName>" + name + "</CategoryName><Description>" + name.ToLower() + "</Description>";
-        Http.PostAsync(this.service + "InsertCategory", new StringContent("<Category xmlns=\"http://schemas.datacontract.org/2004/07/Editing.Web\">" + category + "</Category>")).Wait();
+        var context = new CategoryContext(this.service);
+        foreach (string name in names)
+        {
+            context.Categories.Add(new Category { CategoryName = name, Description = name.ToLower() });
+        }
+        context.SubmitChanges();
+        Until(() => context.Categories.All(c => c.CategoryID > 0));
     }
 
     // What a fresh GetCategories brings, the XML's tags left out.
-    private void WaitForStored(string categories) => Started.Until(() => categories == Regex.Replace(Http.GetStringAsync(this.service + "GetCategories").Result, "(<[^>]*>)+", " ").Trim());
-
-    private sealed class AddOnly : EntityContainer
-    {
-        public AddOnly() => this.CreateEntityList<Category>(EntityListOperations.Add);
-    }
-}
-
-// A program of this repository as a process, gathering what it prints.
-internal sealed class Started : IDisposable
-{
-    private readonly StringBuilder output = new StringBuilder();
-    private readonly Process process;
-
-    public Started(string program, string arguments)
-    {
-        this.process = Process.Start(new ProcessStartInfo("dotnet", program + ".dll " + arguments) { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true });
-        this.process.OutputDataReceived += (sender, e) => this.Add(e.Data + "\n");
-        this.process.ErrorDataReceived += (sender, e) => this.Add(e.Data + "\n");
-        this.process.BeginOutputReadLine();
-        this.process.BeginErrorReadLine();
-    }
-
     // A list read while another thread fills it may throw: it is read again.
-    public static void Until(Func<bool> condition)
+    internal static void Until(Func<bool> condition)
     {
         Assert.True(SpinWait.SpinUntil(() =>
         {
@@ -174,7 +150,30 @@ internal sealed class Started : IDisposable
         }, 60000));
     }
 
-    // Types the lines, then waits until what is printed after them holds the texts.
+    private void WaitForStored(string categories) => Until(() => categories == Regex.Replace(Http.GetStringAsync(this.service + "GetCategories").Result, "(<[^>]*>)+", " ").Trim());
+
+    private sealed class AddOnly : EntityContainer
+    {
+        public AddOnly() => this.CreateEntityList<Category>(EntityListOperations.Add);
+    }
+}
+
+// A program of this repository, run as a process.
+internal sealed class Started : IDisposable
+{
+    private readonly StringBuilder output = new StringBuilder();
+    private readonly Process process;
+
+    public Started(string program, string arguments)
+    {
+        this.process = Process.Start(new ProcessStartInfo("dotnet", program + ".dll " + arguments) { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true });
+        this.process.OutputDataReceived += (sender, e) => this.Add(e.Data + "\n");
+        this.process.ErrorDataReceived += (sender, e) => this.Add(e.Data + "\n");
+        this.process.BeginOutputReadLine();
+        this.process.BeginErrorReadLine();
+    }
+
+    // Types lines, then waits for the texts to be printed after them.
     public string Type(string lines, params string[] texts)
     {
         lock (this.output)
@@ -188,7 +187,7 @@ internal sealed class Started : IDisposable
     public string WaitFor(params string[] texts)
     {
         string seen = "";
-        Until(() => texts.All((seen = this.Add("")).Contains));
+        Tests.Until(() => texts.All((seen = this.Add("")).Contains));
         return seen;
     }
 

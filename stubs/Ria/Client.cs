@@ -147,7 +147,7 @@ public abstract class DomainClient
 {
     public abstract Task<IEnumerable<Entity>> Query(string queryName, IEnumerable<Type> entityTypes);
 
-    // The operation is the service's method, such as InsertCategory; it answers the entity as stored.
+    // The operation is a service method such as InsertCategory; it answers the entity as stored.
     public abstract Task<Entity> Submit(string operation, Entity entity);
 }
 
@@ -159,7 +159,7 @@ public sealed class HttpDomainClient : DomainClient
 
     public override async Task<IEnumerable<Entity>> Query(string queryName, IEnumerable<Type> entityTypes)
     {
-        XmlReader reader = XmlReader.Create(await this.Send(new HttpRequestMessage(HttpMethod.Get, queryName)));
+        XmlReader reader = XmlReader.Create(await this.http.GetStreamAsync(queryName));
         reader.MoveToContent();
         // The root element (ArrayOfCategory) tells the entity type.
         DataContractSerializer serializer = entityTypes.Select(t => new DataContractSerializer(t.MakeArrayType())).First(s => s.IsStartObject(reader));
@@ -171,10 +171,9 @@ public sealed class HttpDomainClient : DomainClient
         var serializer = new DataContractSerializer(entity.GetType());
         var body = new MemoryStream();
         serializer.WriteObject(body, entity);
-        return (Entity)serializer.ReadObject(await this.Send(new HttpRequestMessage(HttpMethod.Post, operation) { Content = new ByteArrayContent(body.ToArray()) }));
+        HttpResponseMessage answer = await this.http.PostAsync(operation, new ByteArrayContent(body.ToArray()));
+        return (Entity)serializer.ReadObject(await answer.EnsureSuccessStatusCode().Content.ReadAsStreamAsync());
     }
-
-    private async Task<Stream> Send(HttpRequestMessage request) => await (await this.http.SendAsync(request)).EnsureSuccessStatusCode().Content.ReadAsStreamAsync();
 }
 
 public abstract class DomainContext

@@ -17,7 +17,7 @@ public abstract class DomainService
 
 public static class DomainServiceEndpoints
 {
-    // GET runs a query; POST runs an operation such as InsertCategory on the posted entity and answers it as stored.
+    // GET runs a query; POST runs an operation such as InsertCategory on the posted entity.
     public static void MapDomainService<T>(this IEndpointRouteBuilder endpoints) where T : DomainService
     {
         endpoints.Map("DataService.axd/" + typeof(T).FullName.Replace('.', '-') + "/{operation}", async (HttpContext http, string operation) =>
@@ -27,8 +27,8 @@ public static class DomainServiceEndpoints
             object result;
             if (HttpMethods.IsGet(http.Request.Method))
             {
-                Type type = method.ReturnType.GetGenericArguments()[0];
-                result = typeof(Enumerable).GetMethod("ToArray").MakeGenericMethod(type).Invoke(null, new[] { method.Invoke(service, null) });
+                MethodInfo toArray = typeof(Enumerable).GetMethod("ToArray").MakeGenericMethod(method.ReturnType.GetGenericArguments());
+                result = toArray.Invoke(null, new[] { method.Invoke(service, null) });
             }
             else
             {

@@ -65,8 +65,8 @@ public class Application
         Build(component, XElement.Load(Assembly.Load(parts[0]).GetManifestResourceStream(parts[1])), component as FrameworkElement);
     }
 
-    // An event attribute hooks the component's method; other attributes set text, unless, like x:Class and
-    // xmlns, they name no property. Property elements (the empty Application.Resources) are skipped.
+    // Each element is registered by its x:Name, its event attributes hook the component's methods and its other
+    // attributes set text, unless, like x:Class, they name no property. Property elements are skipped.
     private static void Build(object element, XElement xaml, FrameworkElement component)
     {
         foreach (XAttribute attribute in xaml.Attributes())
@@ -87,16 +87,7 @@ public class Application
         }
         foreach (XElement child in xaml.Elements().Where(e => !e.Name.LocalName.Contains('.')))
         {
-            var control = (UIElement)Activator.CreateInstance(typeof(Panel).Assembly.GetType("System.Windows.Controls." + child.Name.LocalName));
-            Build(control, child, component);
-            if (element is Panel panel)
-            {
-                panel.Children.Add(control);
-            }
-            else
-            {
-                ((UserControl)element).Content = control;
-            }
+            Build(Activator.CreateInstance(typeof(UserControl).Assembly.GetType("System.Windows.Controls." + child.Name.LocalName)), child, component);
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for the browser around the plug-in and for the UI thread's queue.
+// Stand-in for the browser, whose script errors go to standard error, and for the UI thread's queue.
 using System.Collections.Concurrent;
 
 namespace System.Windows.Browser
@@ -10,7 +10,6 @@ namespace System.Windows.Browser
 
     public class HtmlWindow
     {
-        // Standard error stands for the browser's error console.
         public void Eval(string code) => Console.Error.WriteLine(code);
     }
 }

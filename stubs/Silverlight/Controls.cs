@@ -1,6 +1,5 @@
 // Stand-in for Silverlight's controls: each holds what it shows; nothing is drawn.
 using System.Collections;
-using System.Collections.Generic;
 using System.Collections.Specialized;
 
 namespace System.Windows.Controls;
@@ -12,15 +11,9 @@ public class SelectionChangedEventArgs : RoutedEventArgs
 
 public class UserControl : FrameworkElement
 {
-    public UIElement Content { get; set; }
 }
 
-public class Panel : FrameworkElement
-{
-    public List<UIElement> Children { get; } = new List<UIElement>();
-}
-
-public class StackPanel : Panel
+public class StackPanel : FrameworkElement
 {
 }
 
@@ -36,8 +29,6 @@ public class TextBox : FrameworkElement
 
 public class Button : FrameworkElement
 {
-    public object Content { get; set; }
-
     public event EventHandler<RoutedEventArgs> Click;
 
     internal void OnClick() => this.Click?.Invoke(this, new RoutedEventArgs());
