@@ -88,17 +88,18 @@ public class Tests : IDisposable
         var context = new CategoryContext(this.service);
         context.LoadCategories();
         Until(() => context.Categories.Count() == 3);
-        context.Categories.First().CategoryName = "Drinks";
         var category = new Category();
         context.Categories.Add(category);
         context.Categories.Remove(category);
+        context.SubmitChanges();
+        context.Categories.First().CategoryName = "Drinks";
         this.Insert("Seafood");
         context.LoadCategories();
         Until(() => context.Categories.Count() == 4);
         Assert.Equal("Drinks", context.Categories.First().CategoryName);
-        // Only the edit goes out: the service would fail a delete of the new category.
-        context.SubmitChanges();
-        this.WaitForStored("1 Drinks beverages 2 Condiments condiments 3 Confections confections 4 Seafood seafood");
+        // The service logs each request.
+        Assert.DoesNotContain("DeleteCategory", this.site.WaitFor());
+        this.WaitForStored("1 Beverages beverages 2 Condiments condiments 3 Confections confections 4 Seafood seafood");
     }
 
     [Fact]

@@ -147,7 +147,7 @@ public abstract class DomainClient
 {
     public abstract Task<IEnumerable<Entity>> Query(string queryName, IEnumerable<Type> entityTypes);
 
-    // The operation is a service method such as InsertCategory; it answers the entity as stored.
+    // The operation is a service method such as InsertCategory.
     public abstract Task<Entity> Submit(string operation, Entity entity);
 }
 

@@ -65,8 +65,8 @@ public class Application
         Build(component, XElement.Load(Assembly.Load(parts[0]).GetManifestResourceStream(parts[1])), component as FrameworkElement);
     }
 
-    // Each element is registered by its x:Name, its event attributes hook the component's methods and its other
-    // attributes set text, unless, like x:Class, they name no property. Property elements are skipped.
+    // x:Name registers an element, an event attribute hooks the component's method, and other attributes set
+    // text where they name a property. Property elements are skipped.
     private static void Build(object element, XElement xaml, FrameworkElement component)
     {
         foreach (XAttribute attribute in xaml.Attributes())

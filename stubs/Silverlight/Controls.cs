@@ -1,4 +1,4 @@
-// Stand-in for Silverlight's controls: each holds what it shows; nothing is drawn.
+// Stand-in for Silverlight's controls; nothing is drawn.
 using System.Collections;
 using System.Collections.Specialized;
 
