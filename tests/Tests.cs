@@ -134,7 +134,7 @@ public class Tests : IDisposable
         Until(() => context.Categories.All(c => c.CategoryID > 0));
     }
 
-    // What a fresh GetCategories brings, the XML's tags left out.
+    // A fresh GetCategories, the XML's tags left out.
     // A list read while another thread fills it may throw: it is read again.
     internal static void Until(Func<bool> condition)
     {

@@ -210,7 +210,9 @@ public abstract class DomainContext
     {
         foreach (Entity entity in this.Entities.Lists.SelectMany(l => l.Entities.Concat(l.Deleted)).Where(e => e.Pending != null).ToList())
         {
+            // Sent once, even if submitted again while out.
             string operation = entity.Pending + entity.GetType().Name;
+            entity.Pending = null;
             this.Send(async () =>
             {
                 Entity stored = await this.client.Submit(operation, entity);
