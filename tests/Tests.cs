@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Editing.Tests;
 
-// The jobs and rules: the example (App in the stand-in host) or a CategoryContext against the web program.
+// The page and its rules: the example (App in the stand-in host) or a CategoryContext against the web program.
 public class Tests : IDisposable
 {
     private static readonly HttpClient Http = new HttpClient();
