@@ -134,7 +134,6 @@ public class Tests : IDisposable
         Until(() => context.Categories.All(c => c.CategoryID > 0));
     }
 
-    // A fresh GetCategories, the XML's tags left out.
     // A list read while another thread fills it may throw: it is read again.
     internal static void Until(Func<bool> condition)
     {
@@ -151,6 +150,7 @@ public class Tests : IDisposable
         }, 60000));
     }
 
+    // A fresh GetCategories, the XML's tags left out.
     private void WaitForStored(string categories) => Until(() => categories == Regex.Replace(Http.GetStringAsync(this.service + "GetCategories").Result, "(<[^>]*>)+", " ").Trim());
 
     private sealed class AddOnly : EntityContainer
